@@ -104,7 +104,7 @@ public class DialogueSystem : MonoBehaviour
     public void StartDialogue(bool autoHideDialogue = false)
     {
         HUD.SetActive(false);
-        _cameraController.MoveCameraDown(cameraDistance:3f);
+        _cameraController.MoveCameraDown(offsetY:3f);
         _isDialogueActive = true;
         _player.canMove = false;
         _gameStatus.gamePaused = true;

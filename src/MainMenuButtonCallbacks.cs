@@ -15,6 +15,10 @@ public class MainMenuButtonCallbacks : MonoBehaviour
 
     public void StartNewGame(string mode)
     {
+        GameStatus gameStatus = GameObject.Find("GameStatus").GetComponent<GameStatus>();
+        gameStatus.GameMode = uint.Parse(mode);
+        gameStatus.SaveNewGameData();
+        LoadFirstScene();
     }
 
     public void LoadScene()

@@ -1,0 +1,42 @@
+using UnityEngine;
+using Xunit;
+
+public class StatusTests : Game
+{
+    [Fact]
+    public void HudShowsTheRunAndTimeRunningOutKillsThePlayer()
+    {
+        NewGame("1");
+        Status.Coins += 3;
+        Host.Step();
+        Assert.Equal(("3", "100"), (HudText("Coins"), HudText("Health")));
+        var time = GameObject.Find("Time").GetComponent<TMPro.TextMeshProUGUI>();
+        Assert.Equal("01:59", time.text);
+
+        Status.LevelTime = 0.01f;
+        Host.Step(2);
+        Assert.True(Status.PlayerHealth <= 0);
+        Assert.True(Status.gameOver);
+        Assert.Equal("00:00", time.text);
+    }
+
+    [Fact]
+    public void GameOverSavesTheRunHidesTheHudAndShowsGameOver()
+    {
+        NewGame("2");
+        Status.Coins = 7;
+        Status.haveArtefactFromCave = true;
+        Status.HitPlayer(40);
+        Status.HitPlayer(100);
+        Host.Step();
+
+        Assert.Equal(7, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Artefact"));
+        Assert.Equal((30, 15), (PlayerPrefs.GetInt("PlayerDamageStrongAttack"), PlayerPrefs.GetInt("PlayerDamageFastAttack")));
+        Assert.Equal(60f, PlayerPrefs.GetFloat("Health"));
+        Assert.False(GameObject.Find("HUD") != null);
+        Assert.False(Controller.enabled);
+        Assert.Equal(0f, Player.GetComponent<SpriteRenderer>().color.a);
+        Assert.True(GameObject.Find("GameOver").activeSelf);
+    }
+}
