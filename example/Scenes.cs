@@ -119,7 +119,7 @@ public static class Scenes
         var player = Make("Player", x, y, null, typeof(SpriteRenderer), typeof(Animator), typeof(TrailRenderer));
         player.tag = "Player";
         var body = player.AddComponent<Rigidbody2D>();
-        body.mass = 40;
+        body.mass = 20;
         Box(player, 1, 2);
         Make("DustParticles", x, y - 1, player.transform, typeof(ParticleSystem));
         Make("SlideParticles", x, y, player.transform, typeof(ParticleSystem));
@@ -151,8 +151,10 @@ public static class Scenes
     {
         var enemy = Make("Enemy", x, y, null, typeof(Animator));
         enemy.tag = "Enemy";
-        enemy.AddComponent<Rigidbody2D>().mass = 5;
-        Box(enemy, 1, 2);
+        // It walks by its transform: its body only takes the knockback, and its one collider is a trigger.
+        var body = enemy.AddComponent<Rigidbody2D>();
+        body.mass = 5;
+        body.gravityScale = 0;
         Box(enemy, 1.6f, 2, true);
         var bar = Make("HealthBar", x, y + 1.5f, enemy.transform, typeof(Canvas));
         bar.SetActive(false);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The player trigger only logs; Break is empty.
+/// Breaks (is removed) when the player touches its trigger.
 /// </summary>
 public class BreakablePlatform : MonoBehaviour
 {
@@ -22,13 +22,12 @@ public class BreakablePlatform : MonoBehaviour
     {
         if (collision.gameObject.CompareTag("Player"))
         {
-            Debug.Log("powinna sie zlamac ale nie chcialo m isie tego robic jeszcze");
             Break();
         }
     }
 
     void Break()
     {
-        
+        Destroy(gameObject);
     }
 }

@@ -82,13 +82,13 @@ public class CheckpointSystem : MonoBehaviour
             _gameStatus.Coins = PlayerPrefs.GetInt("Coins");
 
             // A saved health below 70, including a missing key that reads as 0, restarts at 100.
-            if (PlayerPrefs.GetInt("Health") < 70)
+            if (PlayerPrefs.GetFloat("Health") < 70)
             {
                 _gameStatus.PlayerHealth = 100;
             }
             else
             {
-                _gameStatus.PlayerHealth = PlayerPrefs.GetInt("Health");
+                _gameStatus.PlayerHealth = PlayerPrefs.GetFloat("Health");
             }
 
             _gameStatus.LevelTime = PlayerPrefs.GetFloat("LevelTime");    

@@ -35,6 +35,7 @@ public abstract class Game
     protected static void EmptyLevel(Action build = null)
     {
         PlayerPrefs.SetFloat("Health0", 100);
+        PlayerPrefs.SetFloat("LevelTime0", 100);
         Host.Build(() =>
         {
             var hud = Scenes.Make("HUD").transform;
@@ -43,7 +44,7 @@ public abstract class Game
             var statusObject = Scenes.Make("GameStatus");
             statusObject.tag = "GameStatus";
             statusObject.AddComponent<GameStatus>().Set("hitSound", Scenes.Sound(statusObject)).Set("GameOver", gameOver)
-                .Set("_healthTextReference", Scenes.Text("Health", hud));
+                .Set("_healthTextReference", Scenes.Text("Health", hud)).Set("_coinsTextReference", Scenes.Text("Coins", hud));
             Scenes.Player(0, 0);
             Scenes.Ground(0, -1.5f, 200);
             build?.Invoke();
