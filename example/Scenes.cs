@@ -94,9 +94,7 @@ public static class Scenes
             .Set("_timeTextReference", Text("Time", hud)).Set("GameOver", gameOver).Set("hitSound", Sound(statusObject));
 
         var player = Player(0, 0);
-        var camera = Make("Main Camera", 0, 0, null, typeof(Camera));
-        camera.tag = "MainCamera";
-        camera.AddComponent<CameraController>().Set("constraints", new Constraints());
+        MainCamera();
 
         var checkpoints = Make("CheckpointSystem").AddComponent<CheckpointSystem>().Set("_gameOver", gameOver);
         MenuButton(gameOver.transform, "Load checkpoint", checkpoints.LoadLastCheckpoint);
@@ -114,6 +112,13 @@ public static class Scenes
         checkpoint.AddComponent<Chec>();
     }
 
+    public static CameraController MainCamera()
+    {
+        var camera = Make("Main Camera", 0, 0, null, typeof(Camera));
+        camera.tag = "MainCamera";
+        return camera.AddComponent<CameraController>().Set("constraints", new Constraints());
+    }
+
     public static GameObject Player(float x, float y)
     {
         var player = Make("Player", x, y, null, typeof(SpriteRenderer), typeof(Animator), typeof(TrailRenderer));
@@ -127,7 +132,7 @@ public static class Scenes
         // The sword's hitbox is switched on by the attack clips, which the stand-in does not play.
         var sword = Make("Sword", x + 1, y, player.transform);
         Box(sword, 1.2f, 1.5f, true).enabled = false;
-        var jumpDust = Host.Prefab("JumpDust");
+        var jumpDust = Host.Prefab(new GameObject("JumpDust"));
         jumpDust.AddComponent<DestroyAfterTime>();
         player.AddComponent<PlayerController>()
             .Set("wallCheck", Make("WallCheck", x + 0.5f, y, player.transform).transform)

@@ -77,13 +77,11 @@ namespace UnityEngine
 
         public static void Seconds(float seconds) => Step((int)Math.Ceiling(seconds / Time.FrameTime - 1e-3));
 
-        public static GameObject Prefab(string name, params Type[] components)
+        // Takes an object and its children out of the scene as a prefab: it gets no messages, and Instantiate copies it.
+        public static GameObject Prefab(GameObject o)
         {
-            World.building++;
-            var prefab = new GameObject(name, components);
-            World.building--;
-            World.MakePrefab(prefab);
-            return prefab;
+            foreach (var part in o.Subtree()) World.MakePrefab(part);
+            return o;
         }
 
         public static AudioClip Clip(float length) => new AudioClip { length = length, name = "clip" };

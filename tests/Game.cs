@@ -46,6 +46,7 @@ public abstract class Game
             statusObject.AddComponent<GameStatus>().Set("hitSound", Scenes.Sound(statusObject)).Set("GameOver", gameOver)
                 .Set("_healthTextReference", Scenes.Text("Health", hud)).Set("_coinsTextReference", Scenes.Text("Coins", hud));
             Scenes.Player(0, 0);
+            Scenes.MainCamera();
             Scenes.Ground(0, -1.5f, 200);
             build?.Invoke();
         });
