@@ -32,6 +32,13 @@ namespace UnityEngine
             _before = held.ToHashSet();
         }
 
+        // A key let go between two frames.
+        internal static void Release(KeyCode key)
+        {
+            held.Remove(key);
+            _before.Remove(key);
+        }
+
         internal static void Reset()
         {
             held.Clear();

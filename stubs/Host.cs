@@ -67,7 +67,7 @@ namespace UnityEngine
         {
             Input.held.Add(key);
             Step();
-            Input.held.Remove(key);
+            Input.Release(key);
         }
 
         public static void Step(int frames = 1)
