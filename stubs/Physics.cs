@@ -97,7 +97,7 @@ namespace UnityEngine
         {
             var colliders = Colliders();
             var contacts = new HashSet<(Collider2D, Collider2D)>();
-            foreach (var body in colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList())
+            foreach (var body in World.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
             {
                 if (body.bodyType == RigidbodyType2D.Static || !body.gameObject.activeInHierarchy) continue;
                 if (body.bodyType == RigidbodyType2D.Dynamic)
