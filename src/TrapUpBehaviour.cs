@@ -63,10 +63,10 @@ public class TrapUpBehaviour : MonoBehaviour
         // and a pause starts.
         if (Mathf.Abs(transform.position.y - target) < 0.01f)
         {
-            // Assigned before the flip, so isMovingUp is true after reaching the bottom, where the
+            // Assigned after the flip, so isMovingUp is true after reaching the bottom, where the
             // next move is upward.
-            _stoneUpDamage.isMovingUp = movingUp;
             movingUp = !movingUp;
+            _stoneUpDamage.isMovingUp = movingUp;
             StartCoroutine(ResetTrap());
         }
     }
