@@ -102,7 +102,14 @@ public class FightTests : Game
         Assert.Equal(1000f, boss.Health);
         Host.Seconds(0.6f);
         boss.Set("_dodgeChance", 0f);
-        for (int i = 0; i < 3; i++)
+        Status.PlayerDamageFastAttack = 50;
+        Player.transform.position = new Vector3(38.2f, 0, 0);
+        Host.Press(KeyCode.H);
+        GameObject.Find("Sword").GetComponent<BoxCollider2D>().enabled = true;
+        Host.Seconds(0.3f);
+        Assert.Equal(950f, boss.Health);
+        Player.transform.position = new Vector3(30, 0, 0);
+        for (int i = 0; i < 2; i++)
         {
             boss.TakeDamage(50);
             Host.Seconds(0.3f);

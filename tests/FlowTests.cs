@@ -16,7 +16,7 @@ public class FlowTests : Game
     }
 
     [Fact]
-    public void ContinueLoadsTheSavedSceneAndNothingWhenNoneIsSaved()
+    public void ContinueReloadMenuAndQuitDoWhatTheirButtonsSay()
     {
         Host.Load("MainMenu");
         Status.ContinuePreviousGame();
@@ -27,6 +27,24 @@ public class FlowTests : Game
         Status.ContinuePreviousGame();
         Host.Step();
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
+
+        var callbacks = Scenes.Make("Callbacks").AddComponent<MainMenuButtonCallbacks>();
+        Player.transform.position = new Vector3(5, 0, 0);
+        callbacks.LoadScene();
+        Host.Step();
+        Assert.Equal(0f, Player.transform.position.x);
+        callbacks.OpenMainMenu();
+        Host.Step();
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        var modes = Scenes.Make("Modes").AddComponent<StartNewGame>();
+        Host.Step();
+        modes.SetHardMode();
+        Assert.Equal(2u, Status.GameMode);
+        modes.SetNormalMode();
+        Assert.Equal(1u, Status.GameMode);
+        callbacks = Object.FindAnyObjectByType<MainMenuButtonCallbacks>();
+        callbacks.QuitGame();
+        Assert.True(Application.quitRequested);
     }
 
     [Fact]

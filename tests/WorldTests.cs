@@ -205,5 +205,10 @@ public class WorldTests : Game
         Assert.Equal(80f, Status.PlayerHealth);
         Host.Seconds(0.6f);
         Assert.True(Status.PlayerHealth <= 0);
+
+        Enemy enemy = null;
+        Host.Build(() => enemy = Scenes.Enemy(5, 0, Scenes.Make("A", 4, 0).transform, Scenes.Make("B", 6, 0).transform).Set("_delayBeforeSimulation", 9f));
+        Host.Seconds(1.5f);
+        Assert.True(enemy.Get<float>("_health") <= 0);
     }
 }
