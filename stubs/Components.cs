@@ -44,9 +44,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _parameters[name] = value;
         public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => _parameters[name] = value;
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void SetInteger(string name, int value) => _parameters[name] = value;
-        public int GetInteger(string name) => _parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetTrigger(string name) => _parameters[name] = true;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0) => this.stateName = stateName;
     }
@@ -87,7 +85,6 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public class Canvas : Behaviour { }
@@ -141,7 +138,6 @@ namespace UnityEngine.Rendering.Universal
     public class Light2D : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 }
 

@@ -115,8 +115,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteAll() => Values.Clear();
     }
 
     public enum CursorLockMode { None, Locked, Confined }
