@@ -5,13 +5,6 @@ using Xunit;
 
 public class EffectTests : Game
 {
-    private static GameObject Zone(string name, float x, params System.Type[] components)
-    {
-        var zone = Scenes.Make(name, x, 0, null, components);
-        Scenes.Box(zone, 1, 2, true);
-        return zone;
-    }
-
     private static Light2D Light(string name, float intensity, string tag = "Untagged")
     {
         var light = Scenes.Make(name, 0, 0, null, typeof(Light2D));

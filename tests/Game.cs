@@ -24,6 +24,14 @@ public abstract class Game
     protected static Rigidbody2D Body => Player.GetComponent<Rigidbody2D>();
     protected static string HudText(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
+    // An object with a trigger the player walks into.
+    protected static GameObject Zone(string name, float x, float width = 1)
+    {
+        var zone = Scenes.Make(name, x, 0);
+        Scenes.Box(zone, width, 2, true);
+        return zone;
+    }
+
     protected static void NewGame(string mode = "1")
     {
         Host.Load("MainMenu");

@@ -6,13 +6,6 @@ using Xunit;
 
 public class WorldTests : Game
 {
-    private static GameObject Zone(string name, float x, float width = 1)
-    {
-        var zone = Scenes.Make(name, x, 0);
-        Scenes.Box(zone, width, 2, true);
-        return zone;
-    }
-
     [Fact]
     public void CameraFollowsSmoothlyInsideItsBoundsAndTheScrollingCameraMovesRight()
     {
