@@ -40,19 +40,18 @@ namespace UnityEngine
 
         public static T Set<T>(this T target, string field, object value) where T : Component
         {
-            FieldInfo f = null;
-            for (var t = target.GetType(); f == null && t != null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f == null) throw new ArgumentException($"{target.GetType().Name} has no field {field}");
-            f.SetValue(target, value);
+            Field(target, field).SetValue(target, value);
             return target;
         }
 
-        public static T Get<T>(this Component target, string field)
+        public static T Get<T>(this Component target, string field) => (T)Field(target, field).GetValue(target);
+
+        // A field of the component's class or of a class it derives from, whatever its visibility.
+        private static FieldInfo Field(Component target, string field)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
                 if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                    return (T)f.GetValue(target);
+                    return f;
             throw new ArgumentException($"{target.GetType().Name} has no field {field}");
         }
 

@@ -27,15 +27,15 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => World.Destroy(obj, t);
         public static void DestroyImmediate(Object obj) => World.DestroyNow(obj);
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, Vector3.zero, Quaternion.identity, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, true);
+        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, (Vector3?)position);
 
-        private static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, bool place) where T : Object
+        private static T Instantiate<T>(T original, Vector3? position) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             var map = Cloning.Clone(source);
             var copy = (GameObject)map[source];
-            if (place) copy.transform.position = position;
+            if (position is Vector3 p) copy.transform.position = p;
             World.Activated(copy);
             return (T)map[original];
         }

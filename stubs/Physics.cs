@@ -99,7 +99,7 @@ namespace UnityEngine
             var contacts = new HashSet<(Collider2D, Collider2D)>();
             foreach (var body in World.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
             {
-                if (body.bodyType == RigidbodyType2D.Static || !body.gameObject.activeInHierarchy) continue;
+                if (body.bodyType == RigidbodyType2D.Static) continue;
                 if (body.bodyType == RigidbodyType2D.Dynamic)
                 {
                     body.linearVelocity += gravity * body.gravityScale * dt;
