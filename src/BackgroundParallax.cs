@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BackgroundParallax : MonoBehaviour
 {
-    private float _length, _startPos;
+    private float _length, _startPos, _startPosY;
     
     public GameObject Camera;
     public float ParallaxEffect;
@@ -17,6 +17,7 @@ public class BackgroundParallax : MonoBehaviour
     private void Start()
     {
         _startPos = transform.position.x;
+        _startPosY = transform.position.y;
         _length = GetComponent<SpriteRenderer>().bounds.size.x;
     }
 
@@ -39,26 +40,26 @@ public class BackgroundParallax : MonoBehaviour
             _startPos -= _length;
         }
 
-        // When enabled, this reuses _startPos, which holds an x value, as the y base. It runs in
-        // addition to the horizontal movement above.
+        // When enabled, the same is done on y from the layer's start y. It runs in addition to the
+        // horizontal movement above.
         if (moveInHorizontal)
         {
             distance = Camera.transform.position.y * (1 - ParallaxEffect);
             movement = Camera.transform.position.y * ParallaxEffect;
             
         
-            transform.position = new Vector3(transform.position.x, _startPos + movement, transform.position.z);
+            transform.position = new Vector3(transform.position.x, _startPosY + movement, transform.position.z);
         
-            if (distance > _startPos + _length)
+            if (distance > _startPosY + _length)
             {
-                _startPos += _length;
+                _startPosY += _length;
                 return;
             }
 
         
-            if (distance < _startPos - _length)
+            if (distance < _startPosY - _length)
             {
-                _startPos -= _length;
+                _startPosY -= _length;
             }
         }
     }

@@ -83,8 +83,8 @@ public class CameraController : MonoBehaviour
     
     /// <summary>
     /// Each side uses the max or min of the camera edge and the bound edge, then converts back to a
-    /// center. Right and top are applied after left and bottom, so they win when the bounds are
-    /// narrower than the view.
+    /// center. Right and bottom start from the center that left and top clamped and are applied
+    /// last, so they win when the bounds are narrower than the view.
     /// </summary>
     private void StayInConstraints()
     {
@@ -106,7 +106,7 @@ public class CameraController : MonoBehaviour
         }
         if (constraints.right != null)
         {
-            clampedX = Mathf.Min(cameraRightBorder, constraints.right.position.x - constraints.right.rect.width / 2);
+            clampedX = Mathf.Min(clampedX + _cameraWidth/2, constraints.right.position.x - constraints.right.rect.width / 2);
             clampedX -= _cameraWidth/2;
         }
         if (constraints.top != null)
@@ -116,7 +116,7 @@ public class CameraController : MonoBehaviour
         }
         if (constraints.bottom != null)
         {
-            clampedY = Mathf.Max(cameraBottomBorder, constraints.bottom.position.y + constraints.bottom.rect.height / 2);
+            clampedY = Mathf.Max(clampedY - _cameraHeight/2, constraints.bottom.position.y + constraints.bottom.rect.height / 2);
             clampedY += _cameraHeight/2;
         }
         

@@ -50,10 +50,11 @@ public class InGameMenuButtonsCallbacks : MonoBehaviour
 
     public void ChangeQuality(GameObject text)
     {
-        QualitySettings.IncreaseLevel();
-        // Assumes six quality levels (0 to 5): reaching index 6 wraps back to 0.
-        if(QualitySettings.GetQualityLevel() == 6) {
+        // Assumes six quality levels (0 to 5): a press at the last one wraps back to 0.
+        if(QualitySettings.GetQualityLevel() == 5) {
             QualitySettings.SetQualityLevel(0);
+        } else {
+            QualitySettings.IncreaseLevel();
         }
         text.GetComponent<TextMeshProUGUI>().text = QualitySettings.names[QualitySettings.GetQualityLevel()];
     }

@@ -40,9 +40,9 @@ public class PlatformSystem : MonoBehaviour
             Debug.LogError("Number of platforms is greater than number of waypoints");
             return;
         }
-        // With 4 platforms and spacing 2 this needs at least 8 waypoints, though placement only
-        // reaches waypoint 9 when there are 10.
-        if (numberOfPlatforms * distanceBetweenPlatforms > _waypoints.Count)
+        // The last platform stands on waypoint (n - 1) * (distance + 1): with 4 platforms and
+        // spacing 2 that is waypoint 9, so it needs at least 10 waypoints.
+        if ((numberOfPlatforms - 1) * (distanceBetweenPlatforms + 1) > _waypoints.Count - 1)
         {
             Debug.LogError("Total distance between platforms is greater than number of waypoints");
             return;

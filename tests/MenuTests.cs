@@ -113,6 +113,9 @@ public class MenuTests : Game
         options.ChangeQuality(mode.gameObject);
         Assert.Equal(quality + 1, QualitySettings.GetQualityLevel());
         Assert.Equal(QualitySettings.names[quality + 1], mode.text);
+        QualitySettings.SetQualityLevel(5);
+        options.ChangeQuality(mode.gameObject);
+        Assert.Equal((0, QualitySettings.names[0]), (QualitySettings.GetQualityLevel(), mode.text));
 
         Status.GameMode = 1;
         Status.GameSoundVolume = 0.4f;

@@ -12,9 +12,10 @@ public class WorldTests : Game
         CameraAlwaysMoving scrolling = null;
         EmptyLevel(() =>
         {
-            var left = (RectTransform)Scenes.Make("Left", -12, 0, null, typeof(RectTransform)).transform;
-            left.sizeDelta = new Vector2(2, 100);
-            Object.FindAnyObjectByType<CameraController>().Set("constraints", new Constraints { left = left });
+            RectTransform Side(float x, float y) => (RectTransform)Scenes.Make("Side", x, y, null, typeof(RectTransform)).transform;
+            var (left, right, top, bottom) = (Side(-12, 0), Side(45, 0), Side(0, 12), Side(0, -9));
+            (left.sizeDelta, right.sizeDelta, top.sizeDelta, bottom.sizeDelta) = (new Vector2(2, 100), new Vector2(2, 100), new Vector2(100, 2), new Vector2(100, 2));
+            Object.FindAnyObjectByType<CameraController>().Set("constraints", new Constraints { left = left, right = right, top = top, bottom = bottom });
             scrolling = Scenes.Make("Scrolling").AddComponent<CameraAlwaysMoving>().Set("speed", 3f);
         });
         var camera = GameObject.Find("Main Camera").transform;
@@ -24,9 +25,11 @@ public class WorldTests : Game
         Host.Seconds(2f);
         Assert.Equal(20f, camera.position.x, 1);
         Assert.Equal(0f, camera.position.y, 1);
-        Player.transform.position = new Vector3(-30, 0, 0);
+        Body.bodyType = RigidbodyType2D.Kinematic;
+        Player.transform.position = new Vector3(-30, 30, 0);
         Host.Seconds(3f);
         Assert.Equal(-11f + 8.889f, camera.position.x, 2);
+        Assert.Equal(11f - 5f, camera.position.y, 2);
         Assert.Equal(3f * Time.time, scrolling.transform.position.x, 3);
     }
 
@@ -37,16 +40,16 @@ public class WorldTests : Game
         Host.Build(() =>
         {
             camera = Scenes.Make("Cam");
-            layer = Scenes.Make("Layer", 0, 2, null, typeof(SpriteRenderer));
+            layer = Scenes.Make("Layer", 7, -2, null, typeof(SpriteRenderer));
             layer.GetComponent<SpriteRenderer>().sprite = Host.Sprite(10, 5);
-            layer.AddComponent<BackgroundParallax>().Set("Camera", camera).Set("ParallaxEffect", 0.5f);
+            layer.AddComponent<BackgroundParallax>().Set("Camera", camera).Set("ParallaxEffect", 0.5f).Set("moveInHorizontal", true);
         });
-        camera.transform.position = new Vector3(4, 0, 0);
+        camera.transform.position = new Vector3(4, 2, 0);
         Host.Step();
-        Assert.Equal(new Vector3(2, 2, 0), layer.transform.position);
-        camera.transform.position = new Vector3(30, 0, 0);
+        Assert.Equal(new Vector3(9, -1, 0), layer.transform.position);
+        camera.transform.position = new Vector3(40, 2, 0);
         Host.Step(2);
-        Assert.Equal(25f, layer.transform.position.x);
+        Assert.Equal(new Vector3(37, -1, 0), layer.transform.position);
     }
 
     private static PlatformController MovingPlatform(bool loop)
@@ -115,6 +118,10 @@ public class WorldTests : Game
         platforms.numberOfPlatforms = 3;
         platforms.CreatePlatforms();
         Assert.Equal("Total distance between platforms is greater than number of waypoints", Debug.errors.Last());
+        waypoints.numberOfWaypoints = 6;
+        waypoints.DrawLine();
+        platforms.CreatePlatforms();
+        Assert.Equal((3, 0), (Debug.errors.Count, platforms.GetComponentsInChildren<PlatformController>().Length));
         waypoints.numberOfWaypoints = 10;
         waypoints.DrawLine();
         platforms.CreatePlatforms();
