@@ -129,17 +129,20 @@ public static class Scenes
         Make("DustParticles", x, y - 1, player.transform, typeof(ParticleSystem));
         Make("SlideParticles", x, y, player.transform, typeof(ParticleSystem));
         Make("DashingDownDust", x, y - 1, player.transform, typeof(Animator));
-        // The sword's hitbox is switched on by the attack clips, which the stand-in does not play.
         var sword = Make("Sword", x + 1, y, player.transform);
-        Box(sword, 1.2f, 1.5f, true).enabled = false;
+        var swordBox = Box(sword, 1.2f, 1.5f, true);
+        swordBox.enabled = false;
         var jumpDust = Host.Prefab(new GameObject("JumpDust"));
         jumpDust.AddComponent<DestroyAfterTime>();
-        player.AddComponent<PlayerController>()
+        var controller = player.AddComponent<PlayerController>()
             .Set("wallCheck", Make("WallCheck", x + 0.5f, y, player.transform).transform)
             .Set("groundCheck", Make("GroundCheck", x, y - 1, player.transform).transform)
             .Set("wallLayer", (LayerMask)LayerMask.GetMask("Wall"))
             .Set("jumpSound", Sound(player)).Set("attackSound", Sound(player)).Set("dashSound", Sound(player))
             .Set("_swordBehaviour", sword.AddComponent<SwordBehaviour>()).Set("jumpDust", jumpDust);
+        // The attack clip, as long as the fast attack's cooldown: the sword's hitbox is on while it plays.
+        Host.State(player.GetComponent<Animator>(), "Attack", Host.Animation(0.3f,
+            (0, () => swordBox.enabled = true), (0.3f, () => (swordBox.enabled, controller.isAttacking) = (false, false))));
         return player;
     }
 
@@ -156,11 +159,12 @@ public static class Scenes
     {
         var enemy = Make("Enemy", x, y, null, typeof(Animator));
         enemy.tag = "Enemy";
-        // It walks by its transform: its body only takes the knockback, and its one collider is a trigger.
+        // It walks by its transform: its body only takes the knockback. Its trigger hurts the player on contact, and
+        // a solid child, untagged so the sword does not hit it twice, stops the player.
         var body = enemy.AddComponent<Rigidbody2D>();
-        body.mass = 5;
         body.gravityScale = 0;
         Box(enemy, 1.6f, 2, true);
+        Box(Make("Body", x, y, enemy.transform), 1, 2);
         var bar = Make("HealthBar", x, y + 1.5f, enemy.transform, typeof(Canvas));
         bar.SetActive(false);
         return enemy.AddComponent<Enemy>().Set("waypoints", waypoints)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: audio, animation, rendering, UI, text and light components. They keep the state
-// the scripts set and read; nothing is drawn or heard.
+// the scripts set and read, and an animator runs the events of the clips the host gives it; nothing is drawn or heard.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +13,8 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; internal set; }
+        // What the clip does and when, in seconds from its start: its events and animated properties.
+        internal (float time, Action action)[] events;
     }
 
     public static class AudioListener
@@ -45,8 +48,33 @@ namespace UnityEngine
         public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => _parameters[name] = value;
         public void SetInteger(string name, int value) => _parameters[name] = value;
-        public void SetTrigger(string name) => _parameters[name] = true;
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0) => this.stateName = stateName;
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            StartClip(name);
+        }
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0)
+        {
+            this.stateName = stateName;
+            StartClip(stateName);
+        }
+
+        // The clips given by the host for a trigger or state; the playing one runs each event once its time has passed.
+        internal readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+        private AnimationClip _playing;
+        private double _startedAt;
+        private int _eventsRun;
+
+        private void StartClip(string name)
+        {
+            if (clips.TryGetValue(name, out var clip)) (_playing, _startedAt, _eventsRun) = (clip, World.time, 0);
+        }
+
+        internal void RunEvents()
+        {
+            while (_playing != null && _eventsRun < _playing.events.Length && _playing.events[_eventsRun].time <= World.time - _startedAt + 1e-6)
+                _playing.events[_eventsRun++].action();
+        }
     }
 
     public class Sprite : Object

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: the host's part. It builds what a scene would hold, sets serialized fields by name
-// as Unity's scene loader does, feeds keys, steps frames, makes prefabs, clips and sprites, and resets everything.
+// as Unity's scene loader does, feeds keys, steps frames, makes prefabs, clips and sprites, gives animators their
+// clips as their controllers do, and resets everything.
 using System;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -84,7 +86,11 @@ namespace UnityEngine
         }
 
         public static AudioClip Clip(float length) => new AudioClip { length = length, name = "clip" };
-        public static AnimationClip Animation(float length) => new AnimationClip { length = length, name = "animation" };
+        public static AnimationClip Animation(float length, params (float time, Action action)[] events) =>
+            new AnimationClip { length = length, name = "animation", events = events.OrderBy(e => e.time).ToArray() };
+
+        // Gives the animator the clip it plays for a trigger or state of that name, as its controller does.
+        public static void State(Animator animator, string name, AnimationClip clip) => animator.clips[name] = clip;
         public static Sprite Sprite(float width, float height) => new Sprite { bounds = new Bounds(Vector3.zero, new Vector3(width, height, 0)), name = "sprite" };
 
         // What the editor does to draw the scene view: OnDrawGizmos on every script.

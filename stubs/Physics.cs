@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: plain 2D physics with axis-aligned boxes. Dynamic bodies fall, are damped and are
-// stopped by solid colliders; triggers and first contacts send their messages; BoxCast sweeps a box.
+// Stand-in for the Unity engine: plain 2D physics with axis-aligned boxes. Dynamic bodies fall, are damped, are
+// stopped by solid colliders and slowed by friction where they rest on them; triggers and first contacts send their
+// messages; BoxCast sweeps a box.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -77,7 +78,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0, -9.81f);
-        private const float Skin = 1e-4f;
+        private const float Skin = 1e-4f, Friction = 0.4f;
         private static HashSet<(Collider2D, Collider2D)> _triggers = new HashSet<(Collider2D, Collider2D)>();
         private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
 
@@ -113,7 +114,9 @@ namespace UnityEngine
                     : new List<Collider2D>();
                 Vector2 move = body.linearVelocity * dt;
                 MoveAxis(body, own, solids, new Vector2(move.x, 0), contacts);
-                MoveAxis(body, own, solids, new Vector2(0, move.y), contacts);
+                // Resting on a solid, friction (Unity's default 0.4) slows the body's horizontal speed.
+                if (MoveAxis(body, own, solids, new Vector2(0, move.y), contacts) && move.y < 0)
+                    body.linearVelocity.x = Mathf.MoveTowards(body.linearVelocity.x, 0, Friction * Mathf.Abs(gravity.y) * body.gravityScale * dt);
             }
             foreach (var pair in contacts.Where(p => !_contacts.Contains(p)))
             {
@@ -145,10 +148,10 @@ namespace UnityEngine
             _triggers = triggers;
         }
 
-        // Moves a body along one axis and stops it at the first solid in the way.
-        private static void MoveAxis(Rigidbody2D body, List<Collider2D> own, List<Collider2D> solids, Vector2 move, HashSet<(Collider2D, Collider2D)> contacts)
+        // Moves a body along one axis and stops it at the first solid in the way; true when it was stopped.
+        private static bool MoveAxis(Rigidbody2D body, List<Collider2D> own, List<Collider2D> solids, Vector2 move, HashSet<(Collider2D, Collider2D)> contacts)
         {
-            if (move == Vector2.zero) return;
+            if (move == Vector2.zero) return false;
             float allowed = 1f;
             foreach (var mine in own)
             {
@@ -168,6 +171,7 @@ namespace UnityEngine
             {
                 if (move.x != 0) body.linearVelocity.x = 0; else body.linearVelocity.y = 0;
             }
+            return allowed < 1f;
         }
 
         private static void SendAll(Collider2D receiver, string message, object argument)

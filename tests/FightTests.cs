@@ -105,7 +105,6 @@ public class FightTests : Game
         Status.PlayerDamageFastAttack = 50;
         Player.transform.position = new Vector3(38.2f, 0, 0);
         Host.Press(KeyCode.H);
-        GameObject.Find("Sword").GetComponent<BoxCollider2D>().enabled = true;
         Host.Seconds(0.3f);
         Assert.Equal(950f, boss.Health);
         Player.transform.position = new Vector3(30, 0, 0);

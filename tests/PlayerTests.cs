@@ -4,6 +4,9 @@ using Xunit;
 
 public class PlayerTests : Game
 {
+    // What friction takes from the speed of a body resting on the ground in one physics step.
+    private const float FrictionStep = 0.4f * 9.81f * 0.02f;
+
     [Fact]
     public void RunsTowardNineAndTurnsRound()
     {
@@ -13,7 +16,7 @@ public class PlayerTests : Game
         float early = Body.linearVelocity.x;
         Assert.InRange(early, 1f, 8f);
         Host.Step(30);
-        Assert.Equal(9f, Body.linearVelocity.x, 3);
+        Assert.Equal(9f - FrictionStep, Body.linearVelocity.x, 4);
         Assert.True(Player.transform.position.x > 2);
         Assert.Equal(1f, Player.transform.localScale.x);
 
@@ -67,7 +70,7 @@ public class PlayerTests : Game
         EmptyLevel();
         Host.Hold(KeyCode.RightArrow, KeyCode.LeftShift);
         Host.Step(2);
-        Assert.Equal(25f, Body.linearVelocity.x);
+        Assert.Equal(25f - FrictionStep, Body.linearVelocity.x, 4);
         Host.Hold();
         Host.Seconds(0.4f);
         Host.Hold(KeyCode.LeftShift);
@@ -89,20 +92,16 @@ public class PlayerTests : Game
         NewGame("1");
         Player.transform.position = new Vector3(14.6f, 0, 0);
         var enemy = Object.FindAnyObjectByType<Enemy>();
-        var sword = GameObject.Find("Sword").GetComponent<BoxCollider2D>();
-
-        // The attack clips switch the sword's hitbox on and clear isAttacking at their end.
         Host.Press(KeyCode.H);
-        sword.enabled = true;
         Host.Seconds(0.3f);
         Assert.Equal(75f, enemy.Get<float>("_health"));
 
-        sword.enabled = false;
-        Controller.isAttacking = false;
         Host.Press(KeyCode.G);
-        sword.enabled = true;
         Host.Seconds(0.3f);
         Assert.Equal(25f, enemy.Get<float>("_health"));
+        Host.Hold(KeyCode.LeftArrow);
+        Host.Step(10);
+        Assert.True(Body.linearVelocity.x < 0);
     }
 
     [Fact]

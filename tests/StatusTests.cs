@@ -27,7 +27,7 @@ public class StatusTests : Game
         Status.Coins = 7;
         Status.haveArtefactFromCave = true;
         Status.HitPlayer(40);
-        Status.HitPlayer(100);
+        Controller.TakeDamage(100, Player.transform.position - new Vector3(1, 0, 0), 0.5f, 50);
         Host.Step();
 
         Assert.Equal(7, PlayerPrefs.GetInt("Coins"));
@@ -38,5 +38,7 @@ public class StatusTests : Game
         Assert.False(Controller.enabled);
         Assert.Equal(0f, Player.GetComponent<SpriteRenderer>().color.a);
         Assert.True(GameObject.Find("GameOver").activeSelf);
+        Host.Seconds(1f);
+        Assert.Equal((0f, 0f), (Body.linearVelocity.x, (float)System.Math.Round(Player.transform.position.y, 2)));
     }
 }
