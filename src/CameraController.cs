@@ -89,9 +89,7 @@ public class CameraController : MonoBehaviour
     private void StayInConstraints()
     {
         float cameraLeftBorder = transform.position.x - _cameraWidth/2;
-        float cameraRightBorder = transform.position.x + _cameraWidth/2;
         float cameraTopBorder = transform.position.y + _cameraHeight/2;
-        float cameraBottomBorder = transform.position.y - _cameraHeight/2;
         
         
         float clampedX = transform.position.x;
