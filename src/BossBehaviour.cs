@@ -134,10 +134,10 @@ public class BossBehaviour : MonoBehaviour
         {
             _healthBar.transform.parent.gameObject.SetActive(true);
             _healthBar.value = value / _startHealth;
+            // Adds the change on every set. For example, with 1000 start health, hits to 950 then
+            // 900 add 50 and then 50, so the total is 100.
+            _totalHealthLost += _health - value;
             _health = value;
-            // Adds the whole missing amount on every set, not the change. For example, with 1000
-            // start health, hits to 950 then 900 add 50 and then 100, so the total is 150.
-            _totalHealthLost += _startHealth - value;
             // Zero or below starts the death sequence; _dead then stops Update, so nothing else
             // runs.
             if(value <= 0)
@@ -153,8 +153,8 @@ public class BossBehaviour : MonoBehaviour
     private bool _isWaitingAfterTeleport = false;
     
     /// <summary>
-    /// Going through the setter adds 0 to the total; it is then forced to 1 and the bar is hidden
-    /// again.
+    /// Going through the setter takes the healed amount off the total; it is then forced to 1 and
+    /// the bar is hidden again.
     /// </summary>
     public void ResetHealth()
     {
@@ -515,12 +515,12 @@ public class BossBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Hits are ignored while the boss is attacking or dodging. When a dodge roll fails during the
-    /// post-dodge window, no damage is taken.
+    /// Hits are ignored while the boss is attacking, dodging or dead. When a dodge roll fails during
+    /// the post-dodge window, no damage is taken.
     /// </summary>
     public void TakeDamage(float damage)
     {
-        if(!_isAttacking && !_isDodging )
+        if(!_isAttacking && !_isDodging && !_dead)
         {
             // With _dodgeChance at 60, values 0 to 59 out of 0 to 99 dodge, which is 60%.
             if (UnityEngine.Random.Range(0, 100) < _dodgeChance)
@@ -551,14 +551,15 @@ public class BossBehaviour : MonoBehaviour
     
     /// <summary>
     /// Sets the post-dodge window that also gates teleporting; the dodge and window last
-    /// _getHitCooldown seconds.
+    /// _getHitCooldown seconds. Attacks stay off if a teleport started meanwhile; it turns them
+    /// back on.
     /// </summary>
     private IEnumerator StopDodgingAfterHit()
     {
         _isWaitingAfterDodge = true;
         yield return new WaitForSeconds(_getHitCooldown);
         _isWaitingAfterDodge = false;
-        _canHandleAttack = true;
+        _canHandleAttack = !_isTeleporting;
         _isDodging = false;
     }
     

@@ -30,8 +30,8 @@ public class Dialogue : MonoBehaviour
         }
 
         // With autoStartDialogue the check runs every frame, so the dialogue opens as soon as the
-        // player enters range.
-        if (Input.GetKeyDown(KeyCode.E) || autoStartDialogue)
+        // player enters range, once for each time they enter.
+        if (Input.GetKeyDown(KeyCode.E) || (autoStartDialogue && !_played))
         {
             if (!dialogueSystem.IsDialogueActive && _playerInRange)
             {
@@ -44,8 +44,8 @@ public class Dialogue : MonoBehaviour
                 {
                     portal.SetActive(true);
                 }
-                // Only blocks replays when playOnce is set; otherwise pressing E again re-queues
-                // the same lines.
+                // With playOnce this blocks all replays; otherwise it holds auto start back until
+                // the player leaves, and pressing E again re-queues the same lines.
                 _played = true;
             }
         }
@@ -64,6 +64,7 @@ public class Dialogue : MonoBehaviour
         if (other.CompareTag("Player"))
         {
             _playerInRange = false;
+            _played = _played && playOnce;
         }
     }
 }

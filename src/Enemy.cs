@@ -10,8 +10,8 @@ public class Enemy : MonoBehaviour
     [SerializeField] private float jumpForce = 10f;
 
     /// <summary>
-    /// Update returns early on an empty array, and MoveInXAxis reads indices 0 and 1, so at least
-    /// two waypoints are required.
+    /// Update returns early on an empty array; the patrol visits the waypoints in order and wraps
+    /// back to the first.
     /// </summary>
     [Header("Points")] [SerializeField] private Transform[] waypoints;
     [SerializeField] private Transform player;
@@ -73,9 +73,8 @@ public class Enemy : MonoBehaviour
             slider.value = value / startHealth;
             _health = value;
 
-            // Every assignment at or below zero reruns this block, so a hit landing during the
-            // death clip awards coins again.
-            if (_health <= 0)
+            // Runs once: a hit landing during the death clip awards no more coins.
+            if (_health <= 0 && !isDead)
             {
                 animator.SetBool("Die", true);
                 isDead = true;
@@ -341,8 +340,8 @@ public class Enemy : MonoBehaviour
             RotateTowardsWaypoint();
         }
 
-        // Always passes the player's x; GetNextPosition only uses it while chasing. Patrol also
-        // moves at chaseSpeed.
+        // Always passes the player's x; GetNextPosition only uses it while chasing. Patrol moves at
+        // patrolSpeed.
         MoveInXAxis(player.position.x);
     }
 
@@ -375,12 +374,11 @@ public class Enemy : MonoBehaviour
         animator.SetBool("isMoving", true);
         var nextPosition = GetNextPosition(x);
 
-        transform.position = Vector2.MoveTowards(transform.position, nextPosition, chaseSpeed * Time.deltaTime);
+        transform.position = Vector2.MoveTowards(transform.position, nextPosition, (isChasing ? chaseSpeed : patrolSpeed) * Time.deltaTime);
 
-        // Reaching either of the first two waypoints, even mid-chase, drops the chase and advances
+        // Reaching the waypoint the patrol heads for, even mid-chase, drops the chase and advances
         // the patrol index.
-        if (Mathf.Abs(transform.position.x - waypoints[0].position.x) < 0.1f ||
-            Mathf.Abs(transform.position.x - waypoints[1].position.x) < 0.1f)
+        if (Mathf.Abs(transform.position.x - waypoints[currentWaypointIndex].position.x) < 0.1f)
         {
             isChasing = false;
             isPatrolling = true;
@@ -417,7 +415,7 @@ public class Enemy : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.gameObject.CompareTag("Player"))
+        if (other.gameObject.CompareTag("Player") && !isDead)
         {
             // Contact damage is a quarter of the attack, using integer division, with 1.5 times
             // the knockback.

@@ -108,17 +108,17 @@ public class GrandpaGiveHimArtefact : MonoBehaviour
             _background2.GetComponent<SpriteRenderer>().color = Color.Lerp(_background2.GetComponent<SpriteRenderer>().color,
                 new Color(0.51f, 0.51f, 0.51f, 1f), Time.deltaTime);
             // These indices assume at least two child renderers. GetComponentsInChildren also
-            // returns the parent's own renderer, so index 0 is the same renderer tinted above.
-            _background2.GetComponentsInChildren<SpriteRenderer>()[0].color = Color.Lerp(_background2.GetComponentsInChildren<SpriteRenderer>()[0].color,
-                new Color(0.51f, 0.51f, 0.51f, 1f), Time.deltaTime);
+            // returns the parent's own renderer at index 0, so the children start at index 1.
             _background2.GetComponentsInChildren<SpriteRenderer>()[1].color = Color.Lerp(_background2.GetComponentsInChildren<SpriteRenderer>()[1].color,
+                new Color(0.51f, 0.51f, 0.51f, 1f), Time.deltaTime);
+            _background2.GetComponentsInChildren<SpriteRenderer>()[2].color = Color.Lerp(_background2.GetComponentsInChildren<SpriteRenderer>()[2].color,
                 new Color(0.51f, 0.51f, 0.51f, 1f), Time.deltaTime);
             //Change background3 color
             _background3.GetComponent<SpriteRenderer>().color = Color.Lerp(_background3.GetComponent<SpriteRenderer>().color,
                 new Color(0.71f, 0.71f, 0.71f, 1f), Time.deltaTime);
-            _background3.GetComponentsInChildren<SpriteRenderer>()[0].color = Color.Lerp(_background3.GetComponentsInChildren<SpriteRenderer>()[0].color,
-                new Color(0.71f, 0.71f, 0.71f, 1f), Time.deltaTime);
             _background3.GetComponentsInChildren<SpriteRenderer>()[1].color = Color.Lerp(_background3.GetComponentsInChildren<SpriteRenderer>()[1].color,
+                new Color(0.71f, 0.71f, 0.71f, 1f), Time.deltaTime);
+            _background3.GetComponentsInChildren<SpriteRenderer>()[2].color = Color.Lerp(_background3.GetComponentsInChildren<SpriteRenderer>()[2].color,
                 new Color(0.71f, 0.71f, 0.71f, 1f), Time.deltaTime);
         }
 

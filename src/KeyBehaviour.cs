@@ -23,10 +23,11 @@ public class KeyBehaviour : MonoBehaviour
         if (other.CompareTag("Player"))
         {
             _audioSource.Play();
-            // Recorded before any delay, so keys given out instantly; the collider stays active
-            // until the object is destroyed.
+            // Recorded before any delay, so keys given out instantly; the collider is switched off
+            // so the key is taken once.
             _gameStatus.AddKey(_keyID);
             GetComponent<SpriteRenderer>().enabled = false;
+            GetComponent<Collider2D>().enabled = false;
             GetComponentInChildren<UnityEngine.Rendering.Universal.Light2D>().intensity = 0;
             StartCoroutine(DestroyKey());
         }

@@ -55,9 +55,8 @@ public class MenuNavigation : MonoBehaviour
     {
         // Will be overriden in the start by the last selected button from session
         _selectedButtonIndex = (int)selectedButtonOnStart;
-        // Starting with previous equal to selected makes the first SelectButton paint and move the
-        // same button twice: down by the offset, then back up, leaving it highlighted and in
-        // place.
+        // Starting with previous equal to selected makes the first SelectButton paint the same
+        // button twice, leaving it highlighted, and raise it by the offset like any selection.
         _previousButtonIndex = _selectedButtonIndex;
     }
 
@@ -134,7 +133,7 @@ public class MenuNavigation : MonoBehaviour
 
         // The previous button is moved down before the selected one is moved up, so each button is
         // raised at most one offset at a time.
-        if (!ButtonHasBackground(buttons[_previousButtonIndex]))
+        if (_previousButtonIndex != _selectedButtonIndex && !ButtonHasBackground(buttons[_previousButtonIndex]))
             MoveButtonVertically(buttons[_previousButtonIndex], -moveButtonVerticallyOffset);
         
         if (!ButtonHasBackground(buttons[_selectedButtonIndex]))

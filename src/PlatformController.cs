@@ -103,9 +103,8 @@ public class PlatformController : MonoBehaviour
             {
                 if (_destinationWaypointIndex == pathBasedOnWaypoints.Length)
                 {
-                    // Length - 2 turns back from the last waypoint; with a single waypoint this
-                    // gives -1.
-                    _destinationWaypointIndex = pathBasedOnWaypoints.Length - 2;
+                    // Length - 2 turns back from the last waypoint; a single waypoint stays at 0.
+                    _destinationWaypointIndex = Mathf.Max(pathBasedOnWaypoints.Length - 2, 0);
                     _indexDirection = -1;
                 }
                 else if (_destinationWaypointIndex == -1)
@@ -122,14 +121,13 @@ public class PlatformController : MonoBehaviour
     {
         // ! The moving object should be the parent while the platform should always be the child object
         other.transform.SetParent(transform);
-        // One flag for all riders: after the first exit, other riders stay parented until they
-        // enter again.
         parentSet = true;
     }
 
     void OnTriggerExit2D(Collider2D other)
     {
-        if (parentSet)
+        // Each rider that leaves is let go, however many stood on the platform.
+        if (other.transform.parent == transform)
         {
             other.transform.SetParent(null);
             parentSet = false;

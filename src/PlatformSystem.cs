@@ -96,9 +96,8 @@ public class PlatformSystem : MonoBehaviour
         secondCollider2D.offset = new Vector3(0, spriteRenderer.sprite.bounds.size.y / 2 + 0.055f); // Second collider on top of the first one
         
         GO.AddComponent<PlatformController>();
-        // Platform index, not waypoint index; with spacing above 0 the stored snap target differs
-        // from the waypoint it was placed on.
-        GO.GetComponent<PlatformController>().SnapPositionToWaypoint(index);
+        // The waypoint it was placed on: platform index times the spacing step.
+        GO.GetComponent<PlatformController>().SnapPositionToWaypoint((int)(index * (distanceBetweenPlatforms + 1)));
 
         return GO;
     }

@@ -20,8 +20,8 @@ public class PlayerController : MonoBehaviour
     // Allow outside scripts to read this value
     public bool IsMoving
     {
-        // True when horizontal input is zero, that is when the player is not pressing a direction.
-        get => Mathf.Approximately(_horizontalInputValue, 0f);
+        // True when horizontal input is not zero, that is when the player is pressing a direction.
+        get => !Mathf.Approximately(_horizontalInputValue, 0f);
     }
 
     private bool _canMove = true;

@@ -44,8 +44,24 @@ public class FightTests : Game
         Host.Seconds(0.2f);
         Assert.Equal(30, Status.Coins);
         Assert.True(enemy != null);
+        enemy.TakeDamage(60);
+        Host.Seconds(0.2f);
+        Assert.Equal(30, Status.Coins);
         Host.Seconds(0.5f);
         Assert.True(enemy == null);
+    }
+
+    [Fact]
+    public void EnemyPatrolsAllItsWaypointsFromTheOneItStandsOn()
+    {
+        Enemy enemy = null;
+        EmptyLevel(() => enemy = Scenes.Enemy(32, 0, new[] { 30f, 32f, 34f }.Select(x => Scenes.Make("W", x, 0).transform).ToArray())
+            .Set("_delayBeforeSimulation", 0f));
+        Host.Seconds(1f);
+        Assert.InRange(enemy.transform.position.x, 30f, 30.2f);
+        Host.Seconds(2.5f);
+        Assert.InRange(enemy.transform.position.x, 32.5f, 33.5f);
+        Assert.Equal(-1f, enemy.transform.localScale.x);
     }
 
     private static BossBehaviour Boss(GameObject gameOverDialog, Animator level)
@@ -115,7 +131,12 @@ public class FightTests : Game
         }
         Assert.Equal(850f, boss.Health);
         Assert.Equal(0.85f, boss.Get<Slider>("_healthBar").value, 3);
+        boss.Set("_dodgeChance", 100f).TakeDamage(50);
+        Host.Seconds(0.6f);
+        Assert.Equal(40f, boss.transform.position.x);
 
+        boss.Set("_dodgeChance", 0f).TakeDamage(100);
+        Host.Seconds(0.3f);
         boss.Set("_dodgeChance", 100f).TakeDamage(50);
         Host.Seconds(0.5f);
         Assert.Contains(boss.transform.position.x, new[] { 40f, 60f });

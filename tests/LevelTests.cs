@@ -83,7 +83,7 @@ public class LevelTests : Game
             portal = Scenes.Make("Portal");
             portal.SetActive(false);
             MakeDialogue(1, system, "Hi", "Bye now").Set("portal", portal).Set("dialogueEndsLevel", true);
-            MakeDialogue(12, system, "Again?").Set("autoStartDialogue", true).Set("playOnce", true);
+            MakeDialogue(12, system, "Again?").Set("autoStartDialogue", true);
         });
         var camera = GameObject.Find("Main Camera").transform;
         var hud = GameObject.Find("HUD");
@@ -111,14 +111,17 @@ public class LevelTests : Game
         Host.Seconds(1f);
         Assert.Equal(cameraY, camera.position.y, 1);
 
-        Host.Hold(KeyCode.RightArrow);
-        Host.Seconds(1.5f);
+        Player.transform.position = new Vector3(12, 0, 0);
+        Host.Seconds(0.5f);
         Assert.True(Status.gamePaused);
-        Host.Hold();
-        Host.Seconds(0.2f);
         Host.Press(KeyCode.Space);
         Host.Seconds(0.5f);
         Assert.False(Status.gamePaused);
+        Host.Hold(KeyCode.LeftArrow);
+        Host.Seconds(0.5f);
+        Host.Hold(KeyCode.RightArrow);
+        Host.Seconds(1f);
+        Assert.True(Status.gamePaused);
     }
 
     [Fact]
@@ -127,7 +130,7 @@ public class LevelTests : Game
         GrandpaGiveHimArtefact grandpa = null;
         GameObject before = null, after = null, rain = null, alexa = null, friend = null, reference = null;
         AudioSource music = null, heart = null, rainSound = null;
-        SpriteRenderer background = null;
+        SpriteRenderer background = null, secondLayer = null;
         EmptyLevel(() =>
         {
             MakeDialogueSystem();
@@ -143,7 +146,11 @@ public class LevelTests : Game
             friend.AddComponent<AutoRotateToPlayer>().enabled = false;
             var backgrounds = new[] { "Back2", "Back3" };
             foreach (var name in backgrounds)
-                Scenes.Make(name + "Layer", 0, 0, Scenes.Make(name, 0, 0, null, typeof(SpriteRenderer)).transform, typeof(SpriteRenderer));
+            {
+                var parent = Scenes.Make(name, 0, 0, null, typeof(SpriteRenderer)).transform;
+                Scenes.Make(name + "Layer", 0, 0, parent, typeof(SpriteRenderer));
+                Scenes.Make(name + "Layer2", 0, 0, parent, typeof(SpriteRenderer));
+            }
             (music, heart, rainSound) = (Scenes.Sound(o), Scenes.Sound(o, 5), Scenes.Sound(o));
             rainSound.volume = 0;
             grandpa = o.AddComponent<GrandpaGiveHimArtefact>().Set("_dialogueWithGrandpaBeforeArtefact", before)
@@ -153,6 +160,7 @@ public class LevelTests : Game
                 .Set("_rainSound", rainSound).Set("_rainVolume", 0.6f).Set("_background2", GameObject.Find("Back2"))
                 .Set("_background3", GameObject.Find("Back3")).Set("_dialogueWithAlexa", alexa).Set("_friend", friend);
             background = GameObject.Find("Back2").GetComponent<SpriteRenderer>();
+            secondLayer = GameObject.Find("Back2Layer2").GetComponent<SpriteRenderer>();
         });
         Status.haveArtefactFromCave = true;
         Player.transform.position = new Vector3(1.5f, 0, 0);
@@ -174,6 +182,7 @@ public class LevelTests : Game
         Assert.True(rain.activeSelf && rain.GetComponent<ParticleSystem>().isPlaying);
         Assert.InRange(rainSound.volume, 0.1f, 0.6f);
         Assert.InRange(background.color.r, 0.52f, 0.99f);
+        Assert.Equal(background.color, secondLayer.color);
         Assert.Equal(1.5f, Player.transform.position.x, 2);
         Assert.False(Object.FindAnyObjectByType<EventSystem>().enabled);
 

@@ -25,9 +25,9 @@ public class MenuTests : Game
             GameObject.Find("B2").AddComponent<Image>();
         });
         Host.Press(KeyCode.UpArrow);
-        Assert.Equal((Color.white, 0f), (Label(0).color, Lift(0)));
+        Assert.Equal((Color.white, 10f), (Label(0).color, Lift(0)));
         Host.Press(KeyCode.DownArrow);
-        Assert.Equal((Color.gray, -10f), (Label(0).color, Lift(0)));
+        Assert.Equal((Color.gray, 0f), (Label(0).color, Lift(0)));
         Assert.Equal((Color.white, 10f), (Label(1).color, Lift(1)));
         Host.Press(KeyCode.DownArrow);
         Host.Press(KeyCode.DownArrow);

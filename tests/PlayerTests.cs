@@ -19,6 +19,7 @@ public class PlayerTests : Game
         Assert.Equal(9f - FrictionStep, Body.linearVelocity.x, 4);
         Assert.True(Player.transform.position.x > 2);
         Assert.Equal(1f, Player.transform.localScale.x);
+        Assert.True(Controller.IsMoving);
 
         Host.Hold(KeyCode.LeftArrow);
         Host.Step(2);

@@ -67,21 +67,33 @@ public class WorldTests : Game
     [Fact]
     public void MovingPlatformsGoBackAndForthOrRoundAndCarryTheirRiders()
     {
-        PlatformController pingPong = null, loop = null;
-        EmptyLevel(() => (pingPong, loop) = (MovingPlatform(false), MovingPlatform(true)));
+        PlatformController pingPong = null, loop = null, single = null;
+        GameObject crate = null;
+        EmptyLevel(() =>
+        {
+            (pingPong, loop, single) = (MovingPlatform(false), MovingPlatform(true), MovingPlatform(false));
+            single.Set("pathBasedOnWaypoints", new[] { single.Get<Transform[]>("pathBasedOnWaypoints")[1] });
+            crate = Scenes.Make("Crate");
+            crate.AddComponent<Rigidbody2D>().gravityScale = 0;
+            Scenes.Box(crate, 1, 1, true);
+        });
         loop.transform.parent.position = new Vector3(0, 10, 0);
+        single.transform.parent.position = new Vector3(0, -10, 0);
         Host.Seconds(1f);
-        Assert.Equal(Player.transform.parent, pingPong.transform);
+        Assert.Equal((pingPong.transform, pingPong.transform), (Player.transform.parent, crate.transform.parent));
         Assert.InRange(Player.transform.position.x, 3.5f, 4.5f);
         Player.transform.position = new Vector3(-20, 0, 0);
+        crate.transform.position = new Vector3(-30, 0, 0);
         Host.Step(2);
-        Assert.Null(Player.transform.parent);
+        Assert.Equal((null, null), (Player.transform.parent, crate.transform.parent));
 
         Host.Seconds(2f);
         Assert.InRange(pingPong.transform.position.x, 3.5f, 4.1f);
         Assert.InRange(pingPong.transform.position.y, 0f, 0.5f);
         Assert.InRange(loop.transform.position.x, 0.5f, 2f);
         Assert.InRange(loop.transform.position.y, 10.5f, 12f);
+        Assert.Equal(new Vector3(4, -10, 0), single.transform.position);
+        Assert.Empty(Debug.errors);
         pingPong.SnapPositionToWaypoint(2);
         pingPong.SnapToWaypoint();
         Assert.Equal(new Vector3(4, 4, 0), pingPong.transform.position);
@@ -129,6 +141,9 @@ public class WorldTests : Game
         Assert.Equal(new[] { 1f, 7f, 13f }, made.Select(p => p.transform.position.x));
         Assert.Equal(2, made[0].GetComponents<BoxCollider2D>().Length);
         Assert.Equal(LayerMask.NameToLayer("Ground"), made[0].gameObject.layer);
+        made[1].transform.position = Vector3.zero;
+        made[1].SnapToWaypoint();
+        Assert.Equal(7f, made[1].transform.position.x);
         platforms.RemovePlatforms();
         Assert.Empty(platforms.GetComponentsInChildren<PlatformController>());
         Assert.NotNull(waypoints.gameObject);
