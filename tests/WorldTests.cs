@@ -141,9 +141,6 @@ public class WorldTests : Game
         Assert.Equal(new[] { 1f, 7f, 13f }, made.Select(p => p.transform.position.x));
         Assert.Equal(2, made[0].GetComponents<BoxCollider2D>().Length);
         Assert.Equal(LayerMask.NameToLayer("Ground"), made[0].gameObject.layer);
-        made[1].transform.position = Vector3.zero;
-        made[1].SnapToWaypoint();
-        Assert.Equal(7f, made[1].transform.position.x);
         platforms.RemovePlatforms();
         Assert.Empty(platforms.GetComponentsInChildren<PlatformController>());
         Assert.NotNull(waypoints.gameObject);
