@@ -21,7 +21,6 @@ public class PlatformController : MonoBehaviour
     // Used for smoother moving from first to last waypoint
     private int _indexDirection = 1;
     private System.Collections.Generic.List<Transform> _waypoints;
-    private bool parentSet;
 
     public void SnapPositionToWaypoint(int index)
     {
@@ -121,7 +120,6 @@ public class PlatformController : MonoBehaviour
     {
         // ! The moving object should be the parent while the platform should always be the child object
         other.transform.SetParent(transform);
-        parentSet = true;
     }
 
     void OnTriggerExit2D(Collider2D other)
@@ -130,7 +128,6 @@ public class PlatformController : MonoBehaviour
         if (other.transform.parent == transform)
         {
             other.transform.SetParent(null);
-            parentSet = false;
         }
     }
 }
