@@ -288,7 +288,7 @@ public class GameStatus : MonoBehaviour
         {
             _playerObject.GetComponent<SpriteRenderer>().color = new Color(0,0,0,0);
         }
-        GameOver.gameObject.SetActive(true);
+        GameOver.SetActive(true);
     }
 
     public void SaveGame()

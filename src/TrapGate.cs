@@ -79,7 +79,7 @@ public class TrapGate : MonoBehaviour, Interactable
 
     public void OnCollisionEnter2D(Collision2D collision)
     {
-        var relativeY = transform.transform.position.y - collision.transform.position.y;
+        var relativeY = transform.position.y - collision.transform.position.y;
 
         // A positive relativeY means the gate is above what it hit.
         if (relativeY > 0 && _state != GateState.Closing) 
